@@ -27,7 +27,7 @@ using Android.Net.Wifi;
 namespace BelnoVel.Droid
 {
 	#region "Main Activity"
-	[Activity (Label = "ELRIRO", Icon = "@drawable/AppElriroIcon")]
+	[Activity (Label = "ELRIRO", Icon = "@drawable/AppElriroIcon", MainLauncher = true)]
 	public class MainActivity : Activity, IFacebookCallback, GraphRequest.IGraphJSONObjectCallback
  {
 		#region Declaration

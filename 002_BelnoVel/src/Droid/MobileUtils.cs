@@ -41,7 +41,7 @@ namespace BelnoVel.Droid
             }
         }
 
-        public static void ShowAlert(Context CActivity, string Title, string Message, string Button1, string Button2, EventHandler<DialogClickEventArgs> PListener, EventHandler<DialogClickEventArgs> NListener)
+        public static void ShowAlert(Context CActivity, string Title, string Message, string Button1, string Button2 = null, EventHandler<DialogClickEventArgs> PListener = null, EventHandler<DialogClickEventArgs> NListener = null)
         {
             AlertDialog.Builder AlertDialog = new AlertDialog.Builder(CActivity);
             AlertDialog.SetTitle(Title);

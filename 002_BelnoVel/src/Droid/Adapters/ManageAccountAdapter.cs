@@ -48,17 +48,18 @@ namespace BelnoVel.Droid.Adapters
 
             if (view == null)
             {
-                // Type, item id and user id are stored as keyed tags on the delete image, so the
-                // shared click handler can tell rows apart without knowing their position.
                 view = context.LayoutInflater.Inflate(Resource.Layout.ManageAccountMenuItemView, null);
-                view.FindViewById<TextView>(Resource.Id.txtManageAccountMenuItemName).Text = item.ManageAccountMenuItemName;
-                view.FindViewById<TextView>(Resource.Id.txtManageAccountMenuItemDescription).Text = item.ManageAccountMenuItemDescription;
-                ImageView imageView = view.FindViewById<ImageView>(Resource.Id.imgManageAccountMenuItemDelete);
-                imageView.Click += ImageClick;
-                imageView.SetTag(Resource.String.ManageAccountMenuItemType, item.ManageAccountMenuItemType);
-                imageView.SetTag(Resource.String.ManageAccountMenuItemId, item.ManageAccountMenuItemID);
-                imageView.SetTag(Resource.String.ManageAccountUserId, item.ManageAccountUserID);
+                view.FindViewById<ImageView>(Resource.Id.imgManageAccountMenuItemDelete).Click += ImageClick;
             }
+            // The row is filled on every call, since a recycled row is handed back after a delete.
+            // Type, item id and user id are stored as keyed tags on the delete image, so the
+            // shared click handler can tell rows apart without knowing their position.
+            view.FindViewById<TextView>(Resource.Id.txtManageAccountMenuItemName).Text = item.ManageAccountMenuItemName;
+            view.FindViewById<TextView>(Resource.Id.txtManageAccountMenuItemDescription).Text = item.ManageAccountMenuItemDescription;
+            ImageView imageView = view.FindViewById<ImageView>(Resource.Id.imgManageAccountMenuItemDelete);
+            imageView.SetTag(Resource.String.ManageAccountMenuItemType, item.ManageAccountMenuItemType);
+            imageView.SetTag(Resource.String.ManageAccountMenuItemId, item.ManageAccountMenuItemID);
+            imageView.SetTag(Resource.String.ManageAccountUserId, item.ManageAccountUserID);
             return view;
         }
 

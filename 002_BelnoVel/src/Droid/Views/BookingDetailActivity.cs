@@ -365,7 +365,7 @@ namespace BelnoVel.Droid.Views
                 // Passing null as the convert view inflates a fresh row for measuring only. It
                 // does not touch the rows the list shows.
                 var listItem = listAdapter.GetView(i, null, listView);
-                listItem.Measure(MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+                listItem.Measure(View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified), View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
                 totalHeight += listItem.MeasuredHeight;
             }
             var layoutParams = listView.LayoutParameters;
