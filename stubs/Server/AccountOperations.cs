@@ -66,10 +66,16 @@ internal partial class Operations
         {
             return Encrypted(new { Success = false, ErrorMessage = "Não existe nenhuma conta para associar a esta rede social.", MemberErrorName = "Email" });
         }
+        user.SocialProviders.Add(Plain(Body, "Provider"));
         return Json(new { UserID = Encrypt(Text(user.UID)), Success = true, ErrorMessage = (string)null, MemberErrorName = (string)null });
     }
 
-    public JToken UpdateDeviceIdentification(JToken Body) => UserOf(Body) != null;
+    public JToken UpdateDeviceIdentification(JToken Body)
+    {
+        UserRecord user = UserOf(Body);
+        user?.Devices.Add(Plain(Body, "ClientInstallationID"));
+        return user != null;
+    }
 
     public JToken PasswordRecovery(JToken Body)
     {

@@ -98,6 +98,12 @@ internal partial class Operations
     public JToken LocationNotification(JToken Body)
     {
         int categoryId = (int)Integer(Body, "ServiceCategoryID");
-        return Zip(Plain(Body, "ZipCode")) != null && Store.Categories.Any(c => c.ID == categoryId);
+        string zip = Zip(Plain(Body, "ZipCode"));
+        if (zip == null || !Store.Categories.Any(c => c.ID == categoryId))
+        {
+            return false;
+        }
+        Store.LocationRequests.Add((zip, categoryId, Plain(Body, "Email")));
+        return true;
     }
 }

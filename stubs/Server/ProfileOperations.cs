@@ -133,7 +133,19 @@ internal partial class Operations
         Currency = Store.CurrencyCode, ReferalCode = UserOfEmailBody(Body)?.ReferralCode,
     });
 
-    public JToken SendFeedback(JToken Body) => !string.IsNullOrEmpty(Plain(Body, "Text"));
+    public JToken SendFeedback(JToken Body) => Keep("Feedback", Body);
 
-    public JToken SendScheduleSOS(JToken Body) => SendFeedback(Body);
+    public JToken SendScheduleSOS(JToken Body) => Keep("SOS", Body);
+
+    /// <summary>Keeps a message that has text.</summary>
+    private bool Keep(string Kind, JToken Body)
+    {
+        string text = Plain(Body, "Text");
+        if (string.IsNullOrEmpty(text))
+        {
+            return false;
+        }
+        Store.Messages.Add((Kind, Plain(Body, "UserEmail"), text));
+        return true;
+    }
 }

@@ -11,6 +11,9 @@ public class Store
     public List<CategoryRecord> Categories = new();
     public List<UserRecord> Users = new();
     public List<QuoteRecord> Quotes = new();
+    /// <summary>What the app asked to be kept: notify-me requests, feedback and SOS messages.</summary>
+    public List<(string ZipCode, int CategoryID, string Email)> LocationRequests = new();
+    public List<(string Kind, string Email, string Text)> Messages = new();
     public Dictionary<UserRecord, (string Country, string Number, string Code)> PhoneChecks = new();
 
     /// <summary>Reads the seed, fills in picker values and dates the bookings from today.</summary>
@@ -106,6 +109,7 @@ public class UserRecord
     public List<CardRecord> Cards = new();
     public List<ReferralRecord> Referrals = new();
     public List<BookingRecord> Bookings = new();
+    public List<string> Devices = new(), SocialProviders = new();
 
     public string FullName => (FirstName + " " + LastName).Trim();
 }
