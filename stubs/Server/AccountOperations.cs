@@ -1,3 +1,4 @@
+// The stand-in booking service: accounts, logins, device registration, phone validation and password recovery.
 using System.Text;
 using System.Text.RegularExpressions;
 

@@ -1,3 +1,4 @@
+// The stand-in booking service: the customer's bookings, their detail, rating, cancellation and the supplier call.
 namespace BelnoVel.Server;
 
 /// <summary>The customer's bookings: list, rate, cancel, call the supplier.</summary>

@@ -1,3 +1,4 @@
+// The stand-in booking service: the HTTP listener on AppSettings.ServiceAppURL.
 using System.Net;
 using System.Text;
 using ZalraNor;

@@ -1,3 +1,4 @@
+// The stand-in booking service: the service catalogue, zip code availability and notify-me requests.
 namespace BelnoVel.Server;
 
 /// <summary>Categories, services, zip codes and detail questions.</summary>

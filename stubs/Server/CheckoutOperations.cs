@@ -1,3 +1,4 @@
+// The stand-in booking service: quotes, prices, promotional codes and completed bookings.
 namespace BelnoVel.Server;
 
 /// <summary>Quotes, prices, promo codes and booking; errors go back plain.</summary>

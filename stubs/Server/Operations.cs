@@ -1,3 +1,4 @@
+// The stand-in booking service: the operations the app posts to, one public method each.
 using System.Reflection;
 
 namespace BelnoVel.Server;

@@ -1,3 +1,4 @@
+// The stand-in booking service: the account profile, addresses, payment methods, referrals and feedback.
 namespace BelnoVel.Server;
 
 /// <summary>The account's profile, addresses, cards, referrals and feedback.</summary>

@@ -1,3 +1,4 @@
+// The stand-in booking service: runs the service alone.
 namespace BelnoVel.Server;
 
 /// <summary>Runs the service alone until Enter, end of input or Ctrl+C.</summary>

@@ -1,3 +1,4 @@
+// The stand-in booking service: the in-memory store loaded from Seed.json.
 namespace BelnoVel.Server;
 
 /// <summary>The in-memory store: the seed's catalogue and accounts, quotes and phone checks.</summary>

@@ -1,3 +1,4 @@
+// The stand-in booking service: the wire format: JSON fields, the app's Encription and money text.
 using System.Text.RegularExpressions;
 using BelnoVel.Classes;
 

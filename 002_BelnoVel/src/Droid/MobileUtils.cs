@@ -55,6 +55,20 @@ namespace BelnoVel.Droid
             Dialog.Show();
         }
 
+        /// <summary>
+        /// Shows the spinner with Global.LoadingMessage that a screen keeps up during a service call.
+        /// </summary>
+        public static ProgressDialog ShowLoading(Context CActivity)
+        {
+            var mDialog = new ProgressDialog(CActivity);
+            mDialog.Indeterminate = true;
+            mDialog.SetProgressStyle(ProgressDialogStyle.Spinner);
+            mDialog.SetMessage(ZalraNor.Global.LoadingMessage);
+            mDialog.SetCancelable(false);
+            mDialog.Show();
+            return mDialog;
+        }
+
         public static void SaveCredentials(string UEmail, string UPass)
         {
             var Editor = Application.Context.GetSharedPreferences("UserInfo", FileCreationMode.Private).Edit();

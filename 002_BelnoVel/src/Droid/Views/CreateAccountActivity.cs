@@ -51,12 +51,7 @@ namespace BelnoVel.Droid.Views
                     return;
                 }
 
-                var mDialog = new ProgressDialog(this);
-                mDialog.Indeterminate = true;
-                mDialog.SetProgressStyle(ProgressDialogStyle.Spinner);
-                mDialog.SetMessage(Global.LoadingMessage);
-                mDialog.SetCancelable(false);
-                mDialog.Show();
+                var mDialog = MobileUtils.ShowLoading(this);
 
                 try
                 {

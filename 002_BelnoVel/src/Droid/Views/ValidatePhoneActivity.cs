@@ -56,12 +56,7 @@ namespace BelnoVel.Droid.Views
                     return;
                 }
 
-                var mDialog = new ProgressDialog(this);
-                mDialog.Indeterminate = true;
-                mDialog.SetProgressStyle(ProgressDialogStyle.Spinner);
-                mDialog.SetMessage(Global.LoadingMessage);
-                mDialog.SetCancelable(false);
-                mDialog.Show();
+                var mDialog = MobileUtils.ShowLoading(this);
 
                 try
                 {
@@ -99,12 +94,7 @@ namespace BelnoVel.Droid.Views
                     return;
                 }
 
-                var mDialog = new ProgressDialog(this);
-                mDialog.Indeterminate = true;
-                mDialog.SetProgressStyle(ProgressDialogStyle.Spinner);
-                mDialog.SetMessage(Global.LoadingMessage);
-                mDialog.SetCancelable(false);
-                mDialog.Show();
+                var mDialog = MobileUtils.ShowLoading(this);
 
                 try
                 {
