@@ -29,6 +29,20 @@ namespace BelnoVel.Tests
             return Model;
         }
 
+        /// <summary>
+        /// Quotes the service for a time and prices it, as the time screen does.
+        /// </summary>
+        private static (ServiceViewModel, BookingCheckoutViewModel) Quote(int CategoryID, int SubTypeID)
+        {
+            var Service = ServiceModel(CategoryID, SubTypeID);
+            Service.Duration = 3;
+            Service.StartTimeBook = new System.TimeSpan(9, 0, 0);
+            Service.CreateQuote(Ana.Email);
+            var Checkout = Newtonsoft.Json.JsonConvert.DeserializeObject<BookingCheckoutViewModel>(Newtonsoft.Json.JsonConvert.SerializeObject(Service));
+            Checkout.GetServicePrice(Ana.Email, Service.QID);
+            return (Service, Checkout);
+        }
+
         private static void ServicesOfCleaning(string ZipCode)
         {
             LogIn();
@@ -144,12 +158,7 @@ namespace BelnoVel.Tests
         [Fact]
         public void CheckoutRefusesAnInvalidVATNumberAndAWrongPromotionalCode()
         {
-            var Service = ServiceModel(1, 1);
-            Service.Duration = 3;
-            Service.StartTimeBook = new System.TimeSpan(9, 0, 0);
-            Service.CreateQuote(Ana.Email);
-            var Checkout = Newtonsoft.Json.JsonConvert.DeserializeObject<BookingCheckoutViewModel>(Newtonsoft.Json.JsonConvert.SerializeObject(Service));
-            Checkout.GetServicePrice(Ana.Email, Service.QID);
+            var (Service, Checkout) = Quote(1, 1);
             Open<CompleteBookingActivity>(("SModel", Service), ("UModel", Ana), ("SCModel", Checkout));
 
             Phone.Pick("spCompleteBookingAddress", 1);
@@ -169,6 +178,21 @@ namespace BelnoVel.Tests
             Phone.Click("btnCompleteBookingApplyCode");
             Assert.NotEqual(Total, Text("txtCompleteBookingTotal"));
             Assert.Equal("CompleteBookingActivity", Screen);
+        }
+
+        [Fact]
+        public void SingleChoiceExtrasKeepExactlyOneSelected()
+        {
+            var (Service, Checkout) = Quote(4, 49);
+            Open<ServiceExtrasActivity>(("SModel", Service), ("UModel", Ana), ("SCModel", Checkout));
+            var Extras = (ServiceExtrasActivity)Phone.CurrentActivity;
+            Assert.Equal(new long[] { 20 }, Extras.SCheckoutModel.LExtras.Where(e => e.Selected).Select(e => e.Value));
+            Phone.ClickRow("addedListview", 1);
+            Phone.ClickRow("addedListview", 1);
+            Assert.Equal(new long[] { 21 }, Extras.SCheckoutModel.LExtras.Where(e => e.Selected).Select(e => e.Value));
+            Phone.Click("nextBtn");
+            var Sent = Newtonsoft.Json.JsonConvert.DeserializeObject<BookingCheckoutViewModel>(Phone.CurrentActivity.Intent.GetStringExtra("SCModel"));
+            Assert.Equal("[21]", Sent.SExtras);
         }
     }
 }

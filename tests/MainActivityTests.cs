@@ -1,3 +1,4 @@
+extern alias Server;
 using Android.StandIn;
 using BelnoVel.Droid.Views;
 using BelnoVel.ViewModels;
@@ -59,6 +60,15 @@ namespace BelnoVel.Tests
 
             LogIn("rui.lopes@exemplo.pt", "Rui12345");
             Assert.Equal("ValidatePhoneActivity", Screen);
+        }
+
+        [Fact]
+        public void LoginWithoutAnAnswerFromTheServiceShowsTheValidationError()
+        {
+            Server::BelnoVel.Server.BookingServer.Stop();
+            LogIn();
+            Assert.Equal(Global.LoginValidationError, AlertMessage);
+            Assert.Equal("MainActivity", Screen);
         }
     }
 }
