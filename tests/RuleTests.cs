@@ -33,9 +33,13 @@ namespace BelnoVel.Tests
             Assert.Equal(0, Activity.CustomParse("abc"));
         }
 
-        private static ServiceViewModel Model(int SubTypeID, string Value1, string Value2)
+        /// <summary>
+        /// The recommended hours for two answers: detail 1 takes an hour a unit, detail 2 half an
+        /// hour, and the options run from 2 to 8 hours.
+        /// </summary>
+        private static decimal Recommended(int SubTypeID, string Value1, string Value2)
         {
-            return new ServiceViewModel
+            var Model = new ServiceViewModel
             {
                 ServiceSubTypeID = SubTypeID,
                 HasRecommendHours = true,
@@ -51,30 +55,18 @@ namespace BelnoVel.Tests
                 },
                 HoursToBook = new List<HoursBookModel> { new HoursBookModel { Value = 2 }, new HoursBookModel { Value = 8 } }
             };
+            Model.CalculateTotalRecommendHours();
+            return Model.RecommendedHours;
         }
 
         [Fact]
         public void CalculateTotalRecommendHoursSumsClampsAndScalesSubType10()
         {
-            var Within = Model(1, "3", "2");
-            Within.CalculateTotalRecommendHours();
-            Assert.Equal(4, Within.RecommendedHours);
-
-            var Low = Model(1, "1", "0");
-            Low.CalculateTotalRecommendHours();
-            Assert.Equal(2, Low.RecommendedHours);
-
-            var High = Model(1, "7", "6");
-            High.CalculateTotalRecommendHours();
-            Assert.Equal(8, High.RecommendedHours);
-
-            var Skipped = Model(1, "5", "x");
-            Skipped.CalculateTotalRecommendHours();
-            Assert.Equal(5, Skipped.RecommendedHours);
-
-            var Office = Model(10, "50", "0");
-            Office.CalculateTotalRecommendHours();
-            Assert.Equal(5, Office.RecommendedHours);
+            Assert.Equal(4, Recommended(1, "3", "2"));
+            Assert.Equal(2, Recommended(1, "1", "0"));
+            Assert.Equal(8, Recommended(1, "7", "6"));
+            Assert.Equal(5, Recommended(1, "5", "x"));
+            Assert.Equal(5, Recommended(10, "50", "0"));
         }
     }
 }

@@ -9,20 +9,19 @@ namespace BelnoVel.Droid.Adapters
 {
     /// <summary>
     /// Adapter for the extras a booking can add. Each row's second child is an ImageView tagged
-    /// with the extra's Value, showing whether the extra is selected.
+    /// with the extra's Value, showing whether the extra is selected. The summary adapter is
+    /// taken as the screen hands it on; the screen itself refreshes the summary.
     /// </summary>
     public class ExtrasAdapter : BaseAdapter<DropdownModel>
     {
         List<DropdownModel> items;
         Activity context;
-        CheckoutAdapter CAdapter;
 
         public ExtrasAdapter(Activity context, List<DropdownModel> items, CheckoutAdapter CAdapter)
             : base()
         {
             this.context = context;
             this.items = items;
-            this.CAdapter = CAdapter;
         }
 
         public override long GetItemId(int position)

@@ -93,18 +93,32 @@ namespace BelnoVel.Droid.Views
         {
             ShowSection(0);
             ServiceModel.GetServices();
-            // The images and the colour of a category follow its id.
-            List<MenuItemModel> LMenu = ServiceModel.ServicesCategory.Select(s => new MenuItemModel
-            {
-                MenuID = s.ID,
-                ServiceName = s.Description,
-                Available = s.Available,
-                ImageServiceCategory = s.ID == 1 ? Resource.Drawable.CleaningServicesBackground : s.ID == 2 ? Resource.Drawable.NursesBackground : s.ID == 3 ? Resource.Drawable.PartyServicesBackground : Resource.Drawable.PTBackground,
-                ImageServiceCategoryIcon = s.ID == 1 ? Resource.Drawable.TopMenuIconCleaning : s.ID == 2 ? Resource.Drawable.TopMenuIconNurses : s.ID == 3 ? Resource.Drawable.TopMenuIconParty : Resource.Drawable.TopMenuIconPT,
-                CColor = s.ID == 1 ? Resource.Color.ButtonHeaderCleaning : s.ID == 2 ? Resource.Color.ButtonHeaderFacilityTypes : s.ID == 3 ? Resource.Color.ButtonHeaderMoving : Resource.Color.ButtonHeaderErrands
-            }).ToList();
+            List<MenuItemModel> LMenu = ServiceModel.ServicesCategory.Select(s => CategoryMenuItem(s)).ToList();
             FindViewById<ListView>(Resource.Id.lvMainPageCategories).Adapter = new MainPageAdapter(this, LMenu, UserModel.Email);
             FindViewById<ListView>(Resource.Id.lvMainPageServices).Adapter = new ServicesPageAdapter(this, new List<ServiceItemModel>());
+        }
+
+        /// <summary>
+        /// The menu row of a category; its images and colour follow its id.
+        /// </summary>
+        private static MenuItemModel CategoryMenuItem(ServiceItemModel Category)
+        {
+            var (Image, Icon, CColor) = Category.ID switch
+            {
+                1 => (Resource.Drawable.CleaningServicesBackground, Resource.Drawable.TopMenuIconCleaning, Resource.Color.ButtonHeaderCleaning),
+                2 => (Resource.Drawable.NursesBackground, Resource.Drawable.TopMenuIconNurses, Resource.Color.ButtonHeaderFacilityTypes),
+                3 => (Resource.Drawable.PartyServicesBackground, Resource.Drawable.TopMenuIconParty, Resource.Color.ButtonHeaderMoving),
+                _ => (Resource.Drawable.PTBackground, Resource.Drawable.TopMenuIconPT, Resource.Color.ButtonHeaderErrands)
+            };
+            return new MenuItemModel
+            {
+                MenuID = Category.ID,
+                ServiceName = Category.Description,
+                Available = Category.Available,
+                ImageServiceCategory = Image,
+                ImageServiceCategoryIcon = Icon,
+                CColor = CColor
+            };
         }
 
         private void CategoryClick(object sender, AdapterView.ItemClickEventArgs e)
