@@ -88,7 +88,17 @@ namespace BelnoVel.Tests
             return Enumerable.Range(0, List.Adapter.Count).Select(i => RowText(List.GetChildAt(i))).ToList();
         }
 
-        private static string RowText(Android.Views.View Row)
+        /// <summary>
+        /// The row the list's adapter gives for a position when handed the view of another row
+        /// to reuse, as a scrolling list does.
+        /// </summary>
+        protected static Android.Views.View Recycled(string ListName, int Position, int FromPosition)
+        {
+            var List = Phone.FindView<ListView>(ListName);
+            return List.Adapter.GetView(Position, List.GetChildAt(FromPosition), List);
+        }
+
+        protected static string RowText(Android.Views.View Row)
         {
             if (Row is TextView Text)
             {

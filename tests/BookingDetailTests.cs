@@ -1,3 +1,4 @@
+extern alias Server;
 using System.Collections.Generic;
 using Android.StandIn;
 using BelnoVel.Droid.Views;
@@ -41,6 +42,12 @@ namespace BelnoVel.Tests
             OpenBooking("1003");
             Assert.Equal(Global.BookingCanceled.ToUpper(), Text("btnCancelBooking"));
             Assert.False(Phone.FindView("btnCancelBooking").Enabled);
+
+            OpenBooking("1002");
+            Server::BelnoVel.Server.BookingServer.Stop();
+            Phone.Click("btnCancelBooking");
+            Assert.Equal(Global.NotImplemented, Phone.Toasts[Phone.Toasts.Count - 1].Text);
+            Assert.Equal("BookingDetailActivity", Screen);
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+extern alias Server;
 using System.Linq;
 using Android.StandIn;
 using Android.Widget;
@@ -143,6 +144,11 @@ namespace BelnoVel.Tests
             var Payments = new PaymentMethodsVM(AnaEmail);
             Payments.ManageAccountGetPaymentMethods();
             Assert.Empty(Payments.PaymentMethods);
+
+            Server::BelnoVel.Server.BookingServer.Stop();
+            var NoAnswer = new PaymentMethodsVM(AnaEmail);
+            NoAnswer.ManageAccountGetPaymentMethods();
+            Assert.Null(NoAnswer.PaymentMethods);
         }
 
         [Fact]
@@ -153,6 +159,20 @@ namespace BelnoVel.Tests
             Assert.Equal(Global.ReferralCode + ": ANASILVA10", Text("txtMainPageReferralCode"));
             var LReferrals = Rows("lvMainPageReferrals");
             Assert.Equal(new[] { "joao.costa@exemplo.pt", "maria.santos@exemplo.pt" }, LReferrals);
+            Assert.Equal(LReferrals[1], RowText(Recycled("lvMainPageReferrals", 1, 0)));
+
+            Server::BelnoVel.Server.BookingServer.Stop();
+            Assert.Null(new ReferralsViewModel(Encrypted(AnaEmail)).GetReferrals().LReferrals);
+        }
+
+        [Fact]
+        public void RecycledCategoryAndServiceRowsShowTheirOwnItem()
+        {
+            LogIn();
+            var Categories = Rows("lvMainPageCategories");
+            Assert.Equal(Categories[2], RowText(Recycled("lvMainPageCategories", 2, 0)));
+            Phone.ClickRow("lvMainPageCategories", 1);
+            Assert.Equal("", RowText(Recycled("lvMainPageServices", 1, 0)));
         }
 
         [Fact]

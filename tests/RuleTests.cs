@@ -68,5 +68,18 @@ namespace BelnoVel.Tests
             Assert.Equal(5, Recommended(1, "5", "x"));
             Assert.Equal(5, Recommended(10, "50", "0"));
         }
+
+        private static decimal Total(decimal Credits)
+        {
+            var Model = new BookingCheckoutViewModel { ServicePrice = 100, Duration = 2, TaxPercentage = "23%", UserCredits = Credits, LExtras = new List<DropdownModel>() };
+            return Model.UpdatePrice().Item3;
+        }
+
+        [Fact]
+        public void UpdatePriceTaxesWhatTheCreditsLeaveToPay()
+        {
+            Assert.Equal(86.1m, Total(30));
+            Assert.Equal(0m, Total(150));
+        }
     }
 }

@@ -79,6 +79,7 @@ namespace BelnoVel.Droid
 					var bundleAnimBDetail =
 							ActivityOptions.MakeCustomAnimation (this, Resource.Animation.MainPageShowAnimation, Resource.Animation.MainPageActivityAnimation).ToBundle ();
 					this.StartActivity (intentBDetail, bundleAnimBDetail);
+					Finish ();
 					return;
 				case NotificationsToUser.UserNewServiceAvailable:
 					Email = Encription.Instance.StringDecrypt (Intent.GetStringExtra ("Email"));
@@ -90,6 +91,7 @@ namespace BelnoVel.Droid
 					var bundleAnim =
 							ActivityOptions.MakeCustomAnimation (this, Resource.Animation.MainPageShowAnimation, Resource.Animation.MainPageActivityAnimation).ToBundle ();
 					this.StartActivity (intent, bundleAnim);
+					Finish ();
 					return;
 				case NotificationsToUser.UserMissingRating:
 					Email = Encription.Instance.StringDecrypt (Intent.GetStringExtra ("Email"));
@@ -105,6 +107,7 @@ namespace BelnoVel.Droid
 					intentR.PutExtra ("NotificationRatingPage", true);
 
 					this.StartActivity (intentR);
+					Finish ();
 					return;
 				default:
 					Email = Encription.Instance.StringDecrypt (Intent.GetStringExtra ("Email"));
@@ -116,6 +119,7 @@ namespace BelnoVel.Droid
 					var bundleAnim1 =
 							ActivityOptions.MakeCustomAnimation (this, Resource.Animation.MainPageShowAnimation, Resource.Animation.MainPageActivityAnimation).ToBundle ();
 					this.StartActivity (intent1, bundleAnim1);
+					Finish ();
 					return;
 				}
 			}

@@ -290,18 +290,19 @@ namespace BelnoVel.ViewModels
 
             decimal CreditTotalSum = dServicePrice + SupplierExtraPrice - DiscountPrice - UserCred;
 
+            // UserCred becomes the credits used: all of them, or only the price when they cover it.
             if (CreditTotalSum < 0)
             {
-                UserCred = dServicePrice + SupplierExtraPrice - DiscountPrice - CreditTotalSum;
+                UserCred = dServicePrice + SupplierExtraPrice - DiscountPrice;
             }
             else
             {
-                UserCred = 0;
+                UserCred = this.UserCredits;
             }
 
-            dTaxValue = ((dServicePrice - DiscountPrice - CreditTotalSum - UserCred + SupplierExtraPrice) * (TaxPercValue / 100));
+            dTaxValue = ((dServicePrice - DiscountPrice - UserCred + SupplierExtraPrice) * (TaxPercValue / 100));
 
-            dTotal = (dServicePrice - DiscountPrice - CreditTotalSum - UserCred + SupplierExtraPrice) + dTaxValue;
+            dTotal = (dServicePrice - DiscountPrice - UserCred + SupplierExtraPrice) + dTaxValue;
 
             return new Tuple<decimal, decimal, decimal, decimal>(dServicePrice, dTaxValue, dTotal, dDurationNew);
         }

@@ -192,6 +192,7 @@ namespace BelnoVel.ViewModels
                 ServiceSubTypeDescription = Encription.Instance.StringDecrypt(ResponseModel.ServiceSubTypeDescription),
                 ServiceTypeID = Encription.Instance.StringDecrypt(ResponseModel.ServiceTypeID),
                 ServiceTypeDescription = Encription.Instance.StringDecrypt(ResponseModel.ServiceTypeDescription),
+                AddressAlias = Encription.Instance.StringDecrypt(ResponseModel.AddressAlias),
                 AddressFirstLine = Encription.Instance.StringDecrypt(ResponseModel.AddressFirstLine),
                 AddressSecondLine = Encription.Instance.StringDecrypt(ResponseModel.AddressSecondLine),
                 ClientComment = Encription.Instance.StringDecrypt(ResponseModel.ClientComment),
@@ -234,7 +235,7 @@ namespace BelnoVel.ViewModels
             JsonResponse.Wait();
 
             // Reads the reply as a JSON boolean; any other body makes DeserializeObject throw.
-            return JsonResponse != null ? JsonConvert.DeserializeObject<bool>(JsonResponse.Result) : false;
+            return JsonResponse.Result != null ? JsonConvert.DeserializeObject<bool>(JsonResponse.Result) : false;
 
         }
 
@@ -248,7 +249,7 @@ namespace BelnoVel.ViewModels
             var JsonResponse = Task.Run(() => WCFRESTService.Instance.WCFRESTServiceCall("POST", "BookingCancellation", JsonVMObj));
             JsonResponse.Wait();
 
-            return JsonResponse != null ? JsonConvert.DeserializeObject<bool>(JsonResponse.Result) : false;
+            return JsonResponse.Result != null ? JsonConvert.DeserializeObject<bool>(JsonResponse.Result) : false;
 
         }  
         

@@ -52,7 +52,7 @@ namespace BelnoVel.ViewModels
 
             JsonResponse.Wait();
 
-            if (JsonResponse != null)
+            if (!string.IsNullOrEmpty(JsonResponse.Result))
             {
                 PaymentMethodsVM ResponseModel = JsonConvert.DeserializeObject<PaymentMethodsVM>(JsonResponse.Result);
                 Decrypt(ResponseModel);
@@ -66,7 +66,7 @@ namespace BelnoVel.ViewModels
             Task<string> JsonResponse = Task.Run(() => WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUpdateUserPaymentMethods", JsonVMObj));
             JsonResponse.Wait();
 
-            if (JsonResponse != null)
+            if (!string.IsNullOrEmpty(JsonResponse.Result))
             {
                 PaymentMethodsVM ResponseModel = JsonConvert.DeserializeObject<PaymentMethodsVM>(JsonResponse.Result);
                 Decrypt(ResponseModel);

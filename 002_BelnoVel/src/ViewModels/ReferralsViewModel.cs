@@ -39,7 +39,7 @@ namespace BelnoVel.ViewModels
 
             JsonResponse.Wait();
 
-            if (JsonResponse != null)
+            if (!string.IsNullOrEmpty(JsonResponse.Result))
             {
                 rvmObj = JsonConvert.DeserializeObject<ReferralsViewModel>(JsonResponse.Result);
                 // Puts the request's e-mail back before Decrypt, so UserEmail must already be

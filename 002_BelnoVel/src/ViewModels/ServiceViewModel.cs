@@ -156,11 +156,14 @@ namespace BelnoVel.ViewModels
                 LTime = ResponseModel.LTime;
                 DateBook = ResponseModel.DateBook;
 
-                // HasRecommendHours is only ever switched on here, never reset, so a later reply
-                // with zero hours leaves it true.
+                // HasRecommendHours follows each reply, so a later reply with zero hours resets it.
                 if(RecommendedHours != 0)
                 {
                     HasRecommendHours = true; 
+                }
+                else
+                {
+                    HasRecommendHours = false;
                 }
             }
         }

@@ -57,11 +57,10 @@ namespace BelnoVel.Droid.Adapters
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             MenuItemModel item = items[position];
-            View view = convertView;
+            // Each row is inflated and filled for its own item. A recycled convertView is not
+            // reused, since it may have the other layout and another category's text and images.
+            View view = null;
 
-            // Rows are filled only when first inflated. A recycled convertView is returned as it
-            // stands, so a reused row keeps the text, images and layout of the item it was built
-            // for.
             if (view == null)
             {
                 if (item.Available)

@@ -44,26 +44,25 @@ namespace BelnoVel.Droid.Adapters
             ReferralViewModel item = items[position];
             View view = convertView;
 
-            // Contents are set only for a newly inflated row. A recycled row keeps the email and
-            // status icons of whatever item it showed first.
             if (view == null)
             {
                 view = context.LayoutInflater.Inflate(Resource.Layout.ReferralMenuItemView, null);
-                view.FindViewById<TextView>(Resource.Id.txtReferralMenuItemEmail).Text = item.Email;
-                if (item.SuccessfulReferral)
-                {
-                    view.FindViewById<ImageView>(Resource.Id.imgReferralMenuItemUserImage).SetImageResource(Resource.Drawable.round_menu_user_status_sucess_icon);
-                    view.FindViewById<ImageView>(Resource.Id.imgReferralMenuItemInvited).SetImageResource(Resource.Drawable.top_app_bar_account);
-                    // The invited image is set to Visible in the success branch and Gone in the
-                    // pending branch, so its visibility always matches the status of the row it
-                    // was built for.
-                    view.FindViewById<ImageView>(Resource.Id.imgReferralMenuItemInvited).Visibility = ViewStates.Visible;
-                }
-                else
-                {
-                    view.FindViewById<ImageView>(Resource.Id.imgReferralMenuItemUserImage).SetImageResource(Resource.Drawable.round_menu_user_status_pending_icon);
-                    view.FindViewById<ImageView>(Resource.Id.imgReferralMenuItemInvited).Visibility = ViewStates.Gone;
-                }
+            }
+            // The row is filled on every call, so a recycled row shows this item's email and
+            // status icons.
+            view.FindViewById<TextView>(Resource.Id.txtReferralMenuItemEmail).Text = item.Email;
+            if (item.SuccessfulReferral)
+            {
+                view.FindViewById<ImageView>(Resource.Id.imgReferralMenuItemUserImage).SetImageResource(Resource.Drawable.round_menu_user_status_sucess_icon);
+                view.FindViewById<ImageView>(Resource.Id.imgReferralMenuItemInvited).SetImageResource(Resource.Drawable.top_app_bar_account);
+                // The invited image is set to Visible in the success branch and Gone in the
+                // pending branch, so its visibility always matches the status of the row.
+                view.FindViewById<ImageView>(Resource.Id.imgReferralMenuItemInvited).Visibility = ViewStates.Visible;
+            }
+            else
+            {
+                view.FindViewById<ImageView>(Resource.Id.imgReferralMenuItemUserImage).SetImageResource(Resource.Drawable.round_menu_user_status_pending_icon);
+                view.FindViewById<ImageView>(Resource.Id.imgReferralMenuItemInvited).Visibility = ViewStates.Gone;
             }
             return view;
         }

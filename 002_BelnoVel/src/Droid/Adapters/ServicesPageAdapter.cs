@@ -69,8 +69,8 @@ namespace BelnoVel.Droid.Adapters
                 holder = (ViewHolderItem)view.Tag;
             }
 
-            // Only available services get text and an icon; an unavailable row leaves both views
-            // untouched, so a recycled view shows whatever its earlier row set.
+            // Only available services get text and an icon; an unavailable row clears both views,
+            // so a recycled view shows nothing of its earlier row.
             if (this.items[position].Available == true)
             {
                 holder.txtTemName.Text = this.items[position].Description;
@@ -204,6 +204,11 @@ namespace BelnoVel.Droid.Adapters
                 // The icon is set after the switch, so every available row gets an image even when
                 // its ID has no case of its own.
                 holder.imgService.SetImageResource(IdImageService);
+            }
+            else
+            {
+                holder.txtTemName.Text = string.Empty;
+                holder.imgService.SetImageDrawable(null);
             }
             return view;
         }

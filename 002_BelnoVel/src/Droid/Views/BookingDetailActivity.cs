@@ -369,7 +369,7 @@ namespace BelnoVel.Droid.Views
                 totalHeight += listItem.MeasuredHeight;
             }
             var layoutParams = listView.LayoutParameters;
-            layoutParams.Height = totalHeight + (listView.DividerHeight * listAdapter.Count - 1) - 1;
+            layoutParams.Height = totalHeight + (listView.DividerHeight * (listAdapter.Count - 1));
             listView.LayoutParameters = layoutParams;
             listView.RequestLayout();
         }
@@ -427,7 +427,7 @@ namespace BelnoVel.Droid.Views
         /// </summary>
         public void ShowAlert(string Title, string Message, string Button1, string Button2, EventHandler<DialogClickEventArgs> PListener, EventHandler<DialogClickEventArgs> NListener)
         {
-            AlertDialog.Builder Builder = new AlertDialog.Builder(this);
+            Android.App.AlertDialog.Builder Builder = new Android.App.AlertDialog.Builder(this);
             Builder.SetTitle(Title);
             Builder.SetMessage(Message);
             Builder.SetPositiveButton(Button1, PListener);

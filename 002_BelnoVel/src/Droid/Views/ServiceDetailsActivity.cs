@@ -52,15 +52,15 @@ namespace BelnoVel.Droid.Views
                     break;
                 case 2:
                     FHeader.SetBackgroundResource(Resource.Color.ButtonHeaderFacilityTypes);
-                    FHeader.SetCompoundDrawablesWithIntrinsicBounds(ContextCompat.GetDrawable(this, Resource.Drawable.CleaningIcon), null, ContextCompat.GetDrawable(this, Resource.Drawable.FacilityWhite), null);
+                    FHeader.SetCompoundDrawablesWithIntrinsicBounds(ContextCompat.GetDrawable(this, Resource.Drawable.FacilityWhite), null, ContextCompat.GetDrawable(this, Resource.Drawable.CloseServWhite), null);
                     break;
                 case 3:
                     FHeader.SetBackgroundResource(Resource.Color.ButtonHeaderMoving);
-                    FHeader.SetCompoundDrawablesWithIntrinsicBounds(ContextCompat.GetDrawable(this, Resource.Drawable.CleaningIcon), null, ContextCompat.GetDrawable(this, Resource.Drawable.MovingIconWhite), null);
+                    FHeader.SetCompoundDrawablesWithIntrinsicBounds(ContextCompat.GetDrawable(this, Resource.Drawable.MovingIconWhite), null, ContextCompat.GetDrawable(this, Resource.Drawable.CloseServWhite), null);
                     break;
                 case 4:
                     FHeader.SetBackgroundResource(Resource.Color.ButtonHeaderErrands);
-                    FHeader.SetCompoundDrawablesWithIntrinsicBounds(ContextCompat.GetDrawable(this, Resource.Drawable.CleaningIcon), null, ContextCompat.GetDrawable(this, Resource.Drawable.ErrandsWhite), null);
+                    FHeader.SetCompoundDrawablesWithIntrinsicBounds(ContextCompat.GetDrawable(this, Resource.Drawable.ErrandsWhite), null, ContextCompat.GetDrawable(this, Resource.Drawable.CloseServWhite), null);
                     break;
                 default:
                     break;
