@@ -290,14 +290,10 @@ namespace BelnoVel.ViewModels
 
             decimal CreditTotalSum = dServicePrice + SupplierExtraPrice - DiscountPrice - UserCred;
 
-            // UserCred becomes the credits used: all of them, or only the price when they cover it.
+            // UserCred is the credits used: all of them, or only the price when they cover it.
             if (CreditTotalSum < 0)
             {
                 UserCred = dServicePrice + SupplierExtraPrice - DiscountPrice;
-            }
-            else
-            {
-                UserCred = this.UserCredits;
             }
 
             dTaxValue = ((dServicePrice - DiscountPrice - UserCred + SupplierExtraPrice) * (TaxPercValue / 100));

@@ -59,36 +59,33 @@ namespace BelnoVel.Droid.Adapters
             MenuItemModel item = items[position];
             // Each row is inflated and filled for its own item. A recycled convertView is not
             // reused, since it may have the other layout and another category's text and images.
-            View view = null;
+            View view;
 
-            if (view == null)
+            if (item.Available)
             {
-                if (item.Available)
-                {
-                    view = context.LayoutInflater.Inflate(Resource.Layout.MainMenuItemView, null);
-                    view.FindViewById<ImageView>(Resource.Id.imgMainMenuItem_Available).SetImageResource(item.ImageServiceCategory);
-                    view.FindViewById<TextView>(Resource.Id.txtMainMenuItemName_Available).Text = item.ServiceName;
-                    view.FindViewById<TextView>(Resource.Id.txtMainMenuItemMins).Text = "";
-                    view.FindViewById<ImageView>(Resource.Id.imgMainMenuItemIcon).SetImageResource(item.ImageServiceCategoryIcon);
-                    view.FindViewById<RelativeLayout>(Resource.Id.rlMainMenuItem_Available).SetBackgroundResource(item.CColor);
+                view = context.LayoutInflater.Inflate(Resource.Layout.MainMenuItemView, null);
+                view.FindViewById<ImageView>(Resource.Id.imgMainMenuItem_Available).SetImageResource(item.ImageServiceCategory);
+                view.FindViewById<TextView>(Resource.Id.txtMainMenuItemName_Available).Text = item.ServiceName;
+                view.FindViewById<TextView>(Resource.Id.txtMainMenuItemMins).Text = "";
+                view.FindViewById<ImageView>(Resource.Id.imgMainMenuItemIcon).SetImageResource(item.ImageServiceCategoryIcon);
+                view.FindViewById<RelativeLayout>(Resource.Id.rlMainMenuItem_Available).SetBackgroundResource(item.CColor);
 
-                }
-                else
-                {
-                    view = context.LayoutInflater.Inflate(Resource.Layout.MainMenuItemView_ServiceUnavailable, null);
-                    view.FindViewById<ImageView>(Resource.Id.imgMainMenuItem_Unavailable).SetImageResource(item.ImageServiceCategory);
-                    view.FindViewById<TextView>(Resource.Id.txtMainMenuItemName_Unavailable).Text = item.ServiceName;
-                    view.FindViewById<TextView>(Resource.Id.txtMainMenuItemMins_Unavailable).Text = "";
-                    view.FindViewById<ImageView>(Resource.Id.imgMainMenuItemIcon_Unavailable).SetImageResource(item.ImageServiceCategoryIcon);
-                    view.FindViewById<TextView>(Resource.Id.txtMainMenuServiceUnavailable).Text = Global.ServiceUnavailable;
-                    view.FindViewById<RelativeLayout>(Resource.Id.rlMainMenuItem_Unavailable).SetBackgroundResource(item.CColor);
-                    Button BtnNotify = view.FindViewById<Button>(Resource.Id.btnNotifyMe);
-                    BtnNotify.Text = Global.NotifyMeWhenAvailable;
-                    // The tag holds the menu id, which the click handler unboxes with an (int)
-                    // cast. MenuID must therefore box as an int, or the cast throws.
-                    BtnNotify.Tag = item.MenuID;
-                    BtnNotify.Click += BtnNotifyClick;
-                }
+            }
+            else
+            {
+                view = context.LayoutInflater.Inflate(Resource.Layout.MainMenuItemView_ServiceUnavailable, null);
+                view.FindViewById<ImageView>(Resource.Id.imgMainMenuItem_Unavailable).SetImageResource(item.ImageServiceCategory);
+                view.FindViewById<TextView>(Resource.Id.txtMainMenuItemName_Unavailable).Text = item.ServiceName;
+                view.FindViewById<TextView>(Resource.Id.txtMainMenuItemMins_Unavailable).Text = "";
+                view.FindViewById<ImageView>(Resource.Id.imgMainMenuItemIcon_Unavailable).SetImageResource(item.ImageServiceCategoryIcon);
+                view.FindViewById<TextView>(Resource.Id.txtMainMenuServiceUnavailable).Text = Global.ServiceUnavailable;
+                view.FindViewById<RelativeLayout>(Resource.Id.rlMainMenuItem_Unavailable).SetBackgroundResource(item.CColor);
+                Button BtnNotify = view.FindViewById<Button>(Resource.Id.btnNotifyMe);
+                BtnNotify.Text = Global.NotifyMeWhenAvailable;
+                // The tag holds the menu id, which the click handler unboxes with an (int)
+                // cast. MenuID must therefore box as an int, or the cast throws.
+                BtnNotify.Tag = item.MenuID;
+                BtnNotify.Click += BtnNotifyClick;
             }
             return view;
         }
