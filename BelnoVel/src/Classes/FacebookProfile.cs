@@ -70,7 +70,6 @@ namespace BelnoVel.Classes
         /// </summary>
         public bool ValidateFacebookAccount(string IdToken)
         {
-            bool isTokenValid;
             string fbUrl = "https://graph.facebook.com/v2.7/";
             
             WebClient wc = new WebClient();
@@ -92,9 +91,7 @@ namespace BelnoVel.Classes
             // The reply nests its fields under "data"; a missing "data" or "is_valid" key throws.
             Dictionary<string, object> tokenData = JsonConvert.DeserializeObject<Dictionary<string, object>>(jsondData["data"].ToString());
             
-            isTokenValid = (bool)tokenData["is_valid"];
-
-            return isTokenValid;
+            return (bool)tokenData["is_valid"];
         }
 
         /// <summary>

@@ -78,10 +78,10 @@ namespace BelnoVel.Classes
                 // ContinueWith reads t.Result, so a failed request surfaces as an
                 // AggregateException when awaited; the catch below turns it into null.
                 return await Task<WebResponse>.Factory.FromAsync(
-                       request.BeginGetResponse, asyncResult => request.EndGetResponse(asyncResult), (object)null)
+                       request.BeginGetResponse, asyncResult => request.EndGetResponse(asyncResult), null)
                        .ContinueWith(t => ReadStreamFromResponse(t.Result));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
             return null;

@@ -366,8 +366,7 @@ namespace BelnoVel.Droid
 
 										if (LoginModel.UserVM.SuccessfulUpdateUserDeviceRegistrationId) {
 											LoginModel.BindUserModel ();
-											Intent intent = new Intent ();
-											intent = new Intent (this, typeof (ValidatePhoneActivity));
+											Intent intent = new Intent (this, typeof (ValidatePhoneActivity));
 											intent.PutExtra ("LModel", JsonConvert.SerializeObject (LoginModel));
 											this.StartActivity (intent);
 										} else {
@@ -517,8 +516,7 @@ namespace BelnoVel.Droid
 
 										if (LoginModel.UserVM.SuccessfulUpdateUserDeviceRegistrationId) {
 											LoginModel.BindUserModel ();
-											Intent intent = new Intent ();
-											intent = new Intent (this, typeof (ValidatePhoneActivity));
+											Intent intent = new Intent (this, typeof (ValidatePhoneActivity));
 											intent.PutExtra ("LModel", JsonConvert.SerializeObject (LoginModel));
 											this.StartActivity (intent);
 										} else {

@@ -150,26 +150,23 @@ namespace BelnoVel.ViewModels
         /// </summary>
         public async Task BindPageContent(string EncodedEmail)
         {
-            AccountEditMobileVM ResponseModel = null;
             string Parameters = Newtonsoft.Json.JsonConvert.SerializeObject(EncodedEmail);
-            ResponseModel = JsonConvert.DeserializeObject<AccountEditMobileVM>(await Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccount", Parameters));
+            AccountEditMobileVM ResponseModel = JsonConvert.DeserializeObject<AccountEditMobileVM>(await Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccount", Parameters));
 
             this.Decrypt(ResponseModel);
         }
 
         public async Task ManageAccountUpdate()
         {
-            AccountEditMobileVM ResponseModel = null;
             string Parameters = Newtonsoft.Json.JsonConvert.SerializeObject(this);
-            ResponseModel = JsonConvert.DeserializeObject<AccountEditMobileVM>(await Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUpdate", Parameters));
+            AccountEditMobileVM ResponseModel = JsonConvert.DeserializeObject<AccountEditMobileVM>(await Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUpdate", Parameters));
             this.Decrypt(ResponseModel);
         }
 
         public async Task ManageAccountUserUpdateAlowedNotifications()
         {
-            AccountEditMobileVM ResponseModel = null;
             string Parameters = Newtonsoft.Json.JsonConvert.SerializeObject(this);
-            ResponseModel = JsonConvert.DeserializeObject<AccountEditMobileVM>(await Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUserUpdateAlowedNotifications", Parameters));
+            AccountEditMobileVM ResponseModel = JsonConvert.DeserializeObject<AccountEditMobileVM>(await Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUserUpdateAlowedNotifications", Parameters));
             // Uses the shorter DecryptUser mapping, so the zone and hourly availability lists are
             // left untouched.
             this.DecryptUser(ResponseModel);
@@ -177,17 +174,15 @@ namespace BelnoVel.ViewModels
 
         public async Task ManageAccountUserUpdate()
         {
-            AccountEditMobileVM ResponseModel = null;
             string Parameters = Newtonsoft.Json.JsonConvert.SerializeObject(this);
-            ResponseModel = JsonConvert.DeserializeObject<AccountEditMobileVM>(await Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUpdateUser", Parameters));
+            AccountEditMobileVM ResponseModel = JsonConvert.DeserializeObject<AccountEditMobileVM>(await Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUpdateUser", Parameters));
             this.DecryptUser(ResponseModel);
         }
 
         public async Task ManageAccountUpdateProfilePhoto()
         {
-            AccountEditMobileVM ResponseModel = null;
             string Parameters = Newtonsoft.Json.JsonConvert.SerializeObject(this);
-            ResponseModel = JsonConvert.DeserializeObject<AccountEditMobileVM>(await Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUpdateProfilePhoto", Parameters));
+            AccountEditMobileVM ResponseModel = JsonConvert.DeserializeObject<AccountEditMobileVM>(await Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUpdateProfilePhoto", Parameters));
             this.DecryptUser(ResponseModel);
         }
 

@@ -84,9 +84,7 @@ namespace BelnoVel.ViewModels
             }
             else
             {
-                LoginViewModel ReturnModel = new LoginViewModel();
-                // Global.LoginValidationError is used when the reply is null; ReturnModel is not
-                // used.
+                // Global.LoginValidationError is used when the reply is null.
                 ErrorMessage = Global.LoginValidationError;
             }
         }
@@ -135,7 +133,7 @@ namespace BelnoVel.ViewModels
             MobileServiceClient client = new MobileServiceClient("http://mobile-backend.example");
             // The first installation id comes from a new MobileServiceClient and the last from the
             // hub manager's client; both are encrypted, while Email is passed as already stored.
-            await UserVM.UpdateUsersDevices(Encription.Instance.StringEncrypt(client.InstallationId), (EntityUserType)Enum.Parse(typeof(EntityUserType), EntityUserType.ToString()), Email, EntityUserType.ToString(), Encription.Instance.StringEncrypt(HubNotificationManager.DefaultManager.CurrentClient.InstallationId));
+            await UserVM.UpdateUsersDevices(Encription.Instance.StringEncrypt(client.InstallationId), EntityUserType, Email, EntityUserType.ToString(), Encription.Instance.StringEncrypt(HubNotificationManager.DefaultManager.CurrentClient.InstallationId));
         
         }
 

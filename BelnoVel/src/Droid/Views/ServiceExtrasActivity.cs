@@ -323,9 +323,7 @@ namespace BelnoVel.Droid.Views
         public decimal TruncateFunction(decimal number, int digits)
         {
             decimal stepper = (decimal)Math.Pow(10.0, digits);
-            var temp = stepper * number;
-            var temp2 = (int)temp;
-            return temp2 / stepper;
+            return (int)(stepper * number) / stepper;
         }
 
         public string LabelMain { get; set; }
