@@ -94,16 +94,16 @@ namespace BelnoVel.ViewModels
         public void CreateClientSocialNetworkAccount()
         {
             string JsonVMObj = Newtonsoft.Json.JsonConvert.SerializeObject(this);
-            Task<string> SingInMethod = Task.Run<string>(() => { return BelnoVel.Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "CreateSocialNetworkAccount", JsonVMObj); });
+            Task<string> CreateSocialNetworkAccountMethod = Task.Run<string>(() => { return BelnoVel.Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "CreateSocialNetworkAccount", JsonVMObj); });
             // Wait() wraps any failure from the service call in an AggregateException, which then
             // propagates to the caller.
-            SingInMethod.Wait();
+            CreateSocialNetworkAccountMethod.Wait();
 
-            if (SingInMethod != null)
+            if (CreateSocialNetworkAccountMethod != null)
             {
                 // The reply is expected in the same encrypted shape as this class, so its text
                 // fields are decrypted before being copied.
-                AccountEditMobileSocialNetworkVM ResultModel = Newtonsoft.Json.JsonConvert.DeserializeObject<AccountEditMobileSocialNetworkVM>(SingInMethod.Result);
+                AccountEditMobileSocialNetworkVM ResultModel = Newtonsoft.Json.JsonConvert.DeserializeObject<AccountEditMobileSocialNetworkVM>(CreateSocialNetworkAccountMethod.Result);
 
                 this.ErrorMessage = Classes.Encription.Instance.StringDecrypt(ResultModel.ErrorMessage);
                 this.MemberErrorName = Classes.Encription.Instance.StringDecrypt(ResultModel.MemberErrorName);

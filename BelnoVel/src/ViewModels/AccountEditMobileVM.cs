@@ -226,11 +226,11 @@ namespace BelnoVel.ViewModels
         public void BindUserCredits(string EncodedEmail)
         {
             string Parameters = Newtonsoft.Json.JsonConvert.SerializeObject(EncodedEmail);
-            Task<string> LoginMethod = Task.Run<string>(() => { return Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUserCredits", Parameters); });
-            LoginMethod.Wait();
-            if (LoginMethod != null)
+            Task<string> UserCreditsMethod = Task.Run<string>(() => { return Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUserCredits", Parameters); });
+            UserCreditsMethod.Wait();
+            if (UserCreditsMethod != null)
             {
-                AccountEditMobileVM ResponseModel = Newtonsoft.Json.JsonConvert.DeserializeObject<AccountEditMobileVM>(LoginMethod.Result);
+                AccountEditMobileVM ResponseModel = Newtonsoft.Json.JsonConvert.DeserializeObject<AccountEditMobileVM>(UserCreditsMethod.Result);
                 this.DecryptUserCredits(ResponseModel);
             }           
         }
@@ -242,11 +242,11 @@ namespace BelnoVel.ViewModels
         public void BindPageContentUser(string EncodedEmail)
         {
             string JsonVMObj = Newtonsoft.Json.JsonConvert.SerializeObject(EncodedEmail);
-            Task<string> LoginMethod = Task.Run<string>(() => { return Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUser", JsonVMObj); });
-            LoginMethod.Wait();
-            if (LoginMethod != null)
+            Task<string> UserMethod = Task.Run<string>(() => { return Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ManageAccountUser", JsonVMObj); });
+            UserMethod.Wait();
+            if (UserMethod != null)
             {
-                AccountEditMobileVM ResultModel = Newtonsoft.Json.JsonConvert.DeserializeObject<AccountEditMobileVM>(LoginMethod.Result);
+                AccountEditMobileVM ResultModel = Newtonsoft.Json.JsonConvert.DeserializeObject<AccountEditMobileVM>(UserMethod.Result);
                 this.DecryptUser(ResultModel);
             }
         }
@@ -258,12 +258,12 @@ namespace BelnoVel.ViewModels
         public void CreateClientAccount()
         {
             string JsonVMObj = Newtonsoft.Json.JsonConvert.SerializeObject(this);
-            Task<string> SingInMethod = Task.Run<string>(() => { return Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "CreateAccount", JsonVMObj); });
-            SingInMethod.Wait();
+            Task<string> CreateAccountMethod = Task.Run<string>(() => { return Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "CreateAccount", JsonVMObj); });
+            CreateAccountMethod.Wait();
 
-            if (SingInMethod != null)
+            if (CreateAccountMethod != null)
             {
-                AccountEditMobileVM ResultModel = Newtonsoft.Json.JsonConvert.DeserializeObject<AccountEditMobileVM>(SingInMethod.Result);
+                AccountEditMobileVM ResultModel = Newtonsoft.Json.JsonConvert.DeserializeObject<AccountEditMobileVM>(CreateAccountMethod.Result);
 
                 this.ErrorMessage = Classes.Encription.Instance.StringDecrypt(ResultModel.ErrorMessage);
                 this.MemberErrorName = Classes.Encription.Instance.StringDecrypt(ResultModel.MemberErrorName);

@@ -315,12 +315,12 @@ namespace BelnoVel.ViewModels
 
             string JsonVMObj = JsonConvert.SerializeObject(objc);
 
-            Task<string> CompleteBookingdMethod = Task.Run<string>(() => { return Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ValidatePromoCode", JsonVMObj); });
-            CompleteBookingdMethod.Wait();
+            Task<string> ValidatePromoCodeMethod = Task.Run<string>(() => { return Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "ValidatePromoCode", JsonVMObj); });
+            ValidatePromoCodeMethod.Wait();
 
-            if (CompleteBookingdMethod != null)
+            if (ValidatePromoCodeMethod != null)
             {
-                var ResponseModel = JsonConvert.DeserializeObject<BookingCheckoutViewModel>(CompleteBookingdMethod.Result);
+                var ResponseModel = JsonConvert.DeserializeObject<BookingCheckoutViewModel>(ValidatePromoCodeMethod.Result);
 
                 // Only DiscountPrice is taken from the reply. Every other field is left as it was.
                 this.DiscountPrice = ResponseModel.DiscountPrice;
@@ -333,12 +333,12 @@ namespace BelnoVel.ViewModels
             // properties, exactly as they are held.
             string JsonVMObj = JsonConvert.SerializeObject(this);
 
-            Task<string> CompleteBookingdMethod = Task.Run<string>(() => { return Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "CompleteBooking", JsonVMObj); });
-            CompleteBookingdMethod.Wait();
+            Task<string> CompleteBookingMethod = Task.Run<string>(() => { return Classes.WCFRESTService.Instance.WCFRESTServiceCall("POST", "CompleteBooking", JsonVMObj); });
+            CompleteBookingMethod.Wait();
 
-            if (CompleteBookingdMethod != null)
+            if (CompleteBookingMethod != null)
             {
-                var ResponseModel = JsonConvert.DeserializeObject<BookingCheckoutViewModel>(CompleteBookingdMethod.Result);
+                var ResponseModel = JsonConvert.DeserializeObject<BookingCheckoutViewModel>(CompleteBookingMethod.Result);
 
                 this.ErrorMessage = ResponseModel.ErrorMessage;
                 this.MemberErrorName = ResponseModel.MemberErrorName;

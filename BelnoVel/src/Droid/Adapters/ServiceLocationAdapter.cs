@@ -62,7 +62,7 @@ namespace BelnoVel.Droid.Adapters
 
             }
             // The text is set outside the null check, so recycled rows always show the current
-            // address. The other adapters in this set do not do this.
+            // address.
             view.FindViewById<TextView>(Resource.Id.txtSpinnerSelected).Text = item;
 
             return view;

@@ -57,7 +57,7 @@ namespace BelnoVel.Droid.Adapters
                 // applied against the list.
                 view = context.LayoutInflater.Inflate(Resource.Layout.bubble_address_primary_item, null);
                 holder = new ViewHolderItem();
-                holder.txtTemName = view.FindViewById<TextView>(Resource.Id.txtNameService);
+                holder.txtServiceName = view.FindViewById<TextView>(Resource.Id.txtNameService);
                 holder.imgService = view.FindViewById<ImageView>(Resource.Id.imgService);
                 // The holder is stored in Tag, so later reuse of this view skips the FindViewById
                 // lookups.
@@ -73,7 +73,7 @@ namespace BelnoVel.Droid.Adapters
             // so a recycled view shows nothing of its earlier row.
             if (this.items[position].Available == true)
             {
-                holder.txtTemName.Text = this.items[position].Description;
+                holder.txtServiceName.Text = this.items[position].Description;
 
                 // Maps the service's ID to a drawable resource id; several IDs share one icon (for
                 // example 14, 16, 26 and 43 all use the same value), and any ID not listed falls
@@ -207,7 +207,7 @@ namespace BelnoVel.Droid.Adapters
             }
             else
             {
-                holder.txtTemName.Text = string.Empty;
+                holder.txtServiceName.Text = string.Empty;
                 holder.imgService.SetImageDrawable(null);
             }
             return view;
@@ -218,7 +218,7 @@ namespace BelnoVel.Droid.Adapters
         /// </summary>
         private class ViewHolderItem : Java.Lang.Object
         {
-            public TextView txtTemName { get; set; }
+            public TextView txtServiceName { get; set; }
             public ImageView imgService { get; set; }
         }
     }

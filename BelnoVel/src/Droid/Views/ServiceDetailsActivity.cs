@@ -78,9 +78,9 @@ namespace BelnoVel.Droid.Views
                 lTextView.Text = RM.GetString(ServiceModel.SDetails[i].Description).ToUpper();
                 lRoot.AddView(lTextView);
                 LinearLayout.LayoutParams lParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
-                int i3 = ServiceModel.SDetails[i].DetailTypeID;
+                int DetailTypeID = ServiceModel.SDetails[i].DetailTypeID;
 
-                if (i3 == 1)
+                if (DetailTypeID == 1)
                 {
                     EditText lRET = new EditText(this);
                     lRET.Tag = ServiceModel.SDetails[i].ServiceDetailID;
@@ -104,7 +104,7 @@ namespace BelnoVel.Droid.Views
                     LDEditTexts.Add(lRET);
                 }
 
-                else if (i3 == 3)
+                else if (DetailTypeID == 3)
                 {
                     Spinner ddSpinner = new Spinner(this);
                     ddSpinner.Tag = ServiceModel.SDetails[i].ServiceDetailID;
@@ -116,7 +116,7 @@ namespace BelnoVel.Droid.Views
                     LDSpinners.Add(ddSpinner);
                 }
 
-                else if (i3 == 4)
+                else if (DetailTypeID == 4)
                 {
                     NumberPicker numberPicker = new NumberPicker(this);
                     numberPicker.Tag = ServiceModel.SDetails[i].ServiceDetailID;
@@ -143,7 +143,7 @@ namespace BelnoVel.Droid.Views
                     LDNumberPickers.Add(numberPicker);
                 }
 
-                else if (i3 == 6)
+                else if (DetailTypeID == 6)
                 {
                     EditText lNET = new EditText(this);
                     lNET.Tag = ServiceModel.SDetails[i].ServiceDetailID;

@@ -87,7 +87,7 @@ namespace BelnoVel.Droid.Views
             FindViewById<TextView>(Resource.Id.typeServiceTv).Text = LabelMain;
             FindViewById<TextView>(Resource.Id.labelMinorTv).Text = LabelMinor;
 
-            var CountriesListView = FindViewById<ListView>(Resource.Id.checkoutListview);
+            var CheckoutListView = FindViewById<ListView>(Resource.Id.checkoutListview);
 
             var checkoutModel = new CheckoutItemModel();
             // The start time's string form has its last three characters dropped; for a TimeSpan
@@ -156,7 +156,7 @@ namespace BelnoVel.Droid.Views
             checkoutModel.PostWork = SCheckoutModel.PostWork;
 
             CAdapter = new CheckoutAdapter(this, new List<CheckoutItemModel>() { checkoutModel }, SCheckoutModel.AvailableHours);
-            CountriesListView.Adapter = CAdapter;
+            CheckoutListView.Adapter = CAdapter;
 
             // When any extra is single-choice, the list behaves as a radio group and the first
             // entry starts selected, so exactly one is selected before the user taps. The first
