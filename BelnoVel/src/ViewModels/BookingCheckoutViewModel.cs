@@ -288,17 +288,12 @@ namespace BelnoVel.ViewModels
             // sign is parsed, using the invariant culture.
             decimal TaxPercValue = decimal.Parse(this.TaxPercentage.Split('%')[0], CultureInfo.InvariantCulture);
 
-            decimal CreditTotalSum = dServicePrice + SupplierExtraPrice - DiscountPrice - UserCred;
+            // What is left to pay after the credits; credits beyond the price leave nothing.
+            decimal CreditTotalSum = Math.Max(dServicePrice + SupplierExtraPrice - DiscountPrice - UserCred, 0);
 
-            // UserCred is the credits used: all of them, or only the price when they cover it.
-            if (CreditTotalSum < 0)
-            {
-                UserCred = dServicePrice + SupplierExtraPrice - DiscountPrice;
-            }
+            dTaxValue = CreditTotalSum * (TaxPercValue / 100);
 
-            dTaxValue = ((dServicePrice - DiscountPrice - UserCred + SupplierExtraPrice) * (TaxPercValue / 100));
-
-            dTotal = (dServicePrice - DiscountPrice - UserCred + SupplierExtraPrice) + dTaxValue;
+            dTotal = CreditTotalSum + dTaxValue;
 
             return new Tuple<decimal, decimal, decimal, decimal>(dServicePrice, dTaxValue, dTotal, dDurationNew);
         }

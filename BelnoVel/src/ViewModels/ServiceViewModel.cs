@@ -157,14 +157,7 @@ namespace BelnoVel.ViewModels
                 DateBook = ResponseModel.DateBook;
 
                 // HasRecommendHours follows each reply, so a later reply with zero hours resets it.
-                if(RecommendedHours != 0)
-                {
-                    HasRecommendHours = true; 
-                }
-                else
-                {
-                    HasRecommendHours = false;
-                }
+                HasRecommendHours = RecommendedHours != 0;
             }
         }
 
